@@ -89,12 +89,9 @@ namespace DorveLio
             dataGridViewSystems.DataSource = domainSystemDataBindingSource;
         }
 
-        /// <summary>
-        /// systemList is not cleared here, so each call adds another entry for every host that
-        /// resolves.
-        /// </summary>
         public void updateList()
         {
+            systemList.Clear();
             List<Domain> domains = EnumerateDomains();
             List<string> computerNames = new List<string>();
             domains.ForEach(delegate (Domain domain)
