@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -62,13 +61,11 @@ namespace DorveLio.Tests
             using (RemoteDeployment form = Network.Open())
             {
                 DataGridView grid = Network.Find<DataGridView>(form, "dataGridViewSystems");
-                typeof(DataGridView).GetMethod("OnCellContentClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(grid, new object[] { new DataGridViewCellEventArgs(3, 1) });
+                Network.Raise(grid, "OnCellContentClick", new DataGridViewCellEventArgs(3, 1));
                 Assert.Equal(new[] { false, true }, Network.Rows(form).Select(x => x.Selected));
 
                 // Mono never raises RowHeaderMouseClick, so the event is raised here in code.
-                typeof(DataGridView).GetMethod("OnRowHeaderMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(grid, new object[] { new DataGridViewCellMouseEventArgs(-1, 1, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)) });
+                Network.Raise(grid, "OnRowHeaderMouseClick", new DataGridViewCellMouseEventArgs(-1, 1, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
                 Assert.Equal(new[] { false, false }, Network.Rows(form).Select(x => x.Selected));
             }
         }

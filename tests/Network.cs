@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -30,6 +31,29 @@ namespace DorveLio.Tests
         public static void Computer(string root, string file, string name)
         {
             Write(root, Path.Combine("forest", file), "objectClass=top", "objectClass=computer", "name=" + name);
+        }
+
+        /// <summary>A host with these processes and products, and an empty disk.</summary>
+        public static void Machine(string root, string host, string[] processes, params string[] products)
+        {
+            Write(root, Path.Combine("machines", host, "processes"), processes);
+            Write(root, Path.Combine("machines", host, "products"), products);
+            if (Directory.Exists(Disk(host)))
+            {
+                Directory.Delete(Disk(host), true);
+            }
+        }
+
+        /// <summary>The host's disk, as the deploy code reaches it.</summary>
+        public static string Disk(string host)
+        {
+            return @"\\" + host + @"\c$";
+        }
+
+        /// <summary>Raises a grid event as a click on it would.</summary>
+        public static void Raise(DataGridView grid, string method, EventArgs e)
+        {
+            typeof(DataGridView).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { e });
         }
 
         /// <summary>The window as the program opens it.</summary>
