@@ -427,14 +427,17 @@ namespace DorveLio
             // The package must sit beside this executable and be named Installer.msi.
             string basePath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
             string installerPath = Path.Combine(basePath, "Installer.msi");
+            // The rows shown now. A search typed during the deployment binds a new currentList to
+            // the grid and leaves this one as it is.
+            List<DomainSystemDataObject> rows = currentList;
 
             ThreadPool.QueueUserWorkItem(new WaitCallback(delegate (object waitState)
             {
-                // Walks the grid rows, which show only currentList. Selected hosts hidden by the
-                // current search are not deployed to.
-                for (int i = 0; i < dataGridViewSystems.Rows.Count; ++i)
+                // Walks the rows shown when Deploy was clicked. Selected hosts hidden by the search
+                // at that moment are not deployed to.
+                for (int i = 0; i < rows.Count; ++i)
                 {
-                    DomainSystemDataObject obj = dataGridViewSystems.Rows[i].DataBoundItem as DomainSystemDataObject;
+                    DomainSystemDataObject obj = rows[i];
                     if (obj.Selected)
                     {
                         try

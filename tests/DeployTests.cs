@@ -48,6 +48,37 @@ namespace DorveLio.Tests
         }
 
         [Fact]
+        public void ASearchDuringADeployDoesNotChangeItsRows()
+        {
+            string root = Network.Create();
+            foreach (string name in new[] { "PC01", "PC02" })
+            {
+                Network.Computer(root, "alpha.test/" + name, name);
+                Network.Machine(root, name + ".alpha.test", new string[0]);
+            }
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(new Uri(typeof(RemoteDeployment).Assembly.CodeBase).LocalPath), "Installer.msi"), "Ixrivo Click 2.0\n");
+
+            using (RemoteDeployment form = Network.Open())
+            {
+                DataGridView grid = Network.Find<DataGridView>(form, "dataGridViewSystems");
+                Network.Raise(grid, "OnCellContentClick", new DataGridViewCellEventArgs(3, 0));
+                Network.Raise(grid, "OnCellContentClick", new DataGridViewCellEventArgs(3, 1));
+                Button deploy = Network.Find<Button>(form, "button2");
+                deploy.PerformClick();
+                Network.Find<TextBox>(form, "textBoxHostnameSearch").Text = "pc01";
+                Stopwatch waited = Stopwatch.StartNew();
+                while (!deploy.Enabled && waited.Elapsed.TotalSeconds < 60)
+                {
+                    Application.DoEvents();
+                }
+            }
+            foreach (string host in new[] { "PC01.alpha.test", "PC02.alpha.test" })
+            {
+                Assert.Equal(new[] { "Ixrivo Click 2.0" }, File.ReadAllLines(Path.Combine(root, "machines", host, "products")));
+            }
+        }
+
+        [Fact]
         public void IsRunningMatchesTheWholeImageNameIgnoringCase()
         {
             Network.Machine(Network.Create(), Host, new[] { "CLIENT.EXE" });
