@@ -53,14 +53,17 @@ namespace DorveLio
 
                     // Because PageSize is set, FindAll fetches further pages as the loop advances.
                     // Objects with no name value are skipped.
-                    foreach (SearchResult resEnt in mySearcher.FindAll())
+                    using (SearchResultCollection results = mySearcher.FindAll())
                     {
-                        // Note: Properties can contain multiple values. 
-                        if (resEnt.Properties["name"].Count > 0)
+                        foreach (SearchResult resEnt in results)
                         {
-                            // Only the first value of a multi-valued name is used.
-                            string computerName = (string)resEnt.Properties["name"][0];
-                            computerNames.Add(computerName);
+                            // Note: Properties can contain multiple values. 
+                            if (resEnt.Properties["name"].Count > 0)
+                            {
+                                // Only the first value of a multi-valued name is used.
+                                string computerName = (string)resEnt.Properties["name"][0];
+                                computerNames.Add(computerName);
+                            }
                         }
                     }
                 }

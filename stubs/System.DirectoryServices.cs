@@ -70,10 +70,10 @@ namespace System.DirectoryServices
         public StringCollection PropertiesToLoad { get; } = new StringCollection();
 
         /// <summary>Every object in the whole subtree that matches Filter.</summary>
-        public List<SearchResult> FindAll()
+        public SearchResultCollection FindAll()
         {
             string[] term = Filter.Trim('(', ')').Split(new[] { '=' }, 2);
-            List<SearchResult> results = new List<SearchResult>();
+            SearchResultCollection results = new SearchResultCollection();
             foreach (string file in Directory.GetFiles(root.Folder, "*", SearchOption.AllDirectories))
             {
                 ILookup<string, string> attributes = File.ReadLines(file)
@@ -93,6 +93,14 @@ namespace System.DirectoryServices
             return results;
         }
 
+        public void Dispose()
+        {
+        }
+    }
+
+    /// <summary>FindAll's results; here they hold nothing to release.</summary>
+    public class SearchResultCollection : List<SearchResult>, IDisposable
+    {
         public void Dispose()
         {
         }
