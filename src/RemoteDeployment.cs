@@ -164,8 +164,9 @@ namespace DorveLio
                     @"select * from Win32_process where name = '" + EscapeWql(executable) + "'");
 
             using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
+            using (ManagementObjectCollection results = searcher.Get())
             {
-                foreach (ManagementObject result in searcher.Get())
+                foreach (ManagementObject result in results)
                 {
                     return true;
                 }
@@ -186,13 +187,15 @@ namespace DorveLio
             enumOptions.Rewindable = false;
 
             // Prepare the WMI's search. 
-            ManagementObjectSearcher mosProduct
-              = new ManagementObjectSearcher(scope, sQuery, enumOptions);
-
-            // Apparently ".Count" may not work so use foreach
-            foreach (ManagementObject sProduct in mosProduct.Get())
+            using (ManagementObjectSearcher mosProduct
+              = new ManagementObjectSearcher(scope, sQuery, enumOptions))
+            using (ManagementObjectCollection products = mosProduct.Get())
             {
-                return true;
+                // Apparently ".Count" may not work so use foreach
+                foreach (ManagementObject sProduct in products)
+                {
+                    return true;
+                }
             }
 
             return false;
@@ -333,14 +336,16 @@ namespace DorveLio
             enumOptions.Rewindable = false;
 
             // Prepare the WMI's search. 
-            ManagementObjectSearcher mosProduct
-                  = new ManagementObjectSearcher(mScope, sQuery, enumOptions);
-
-            // Apparently ".Count" may not work so use foreach
             List<ManagementObject> lst = new List<ManagementObject>();
-            foreach (ManagementObject sProduct in mosProduct.Get())
+            using (ManagementObjectSearcher mosProduct
+                  = new ManagementObjectSearcher(mScope, sQuery, enumOptions))
+            using (ManagementObjectCollection products = mosProduct.Get())
             {
-                lst.Add(sProduct);
+                // Apparently ".Count" may not work so use foreach
+                foreach (ManagementObject sProduct in products)
+                {
+                    lst.Add(sProduct);
+                }
             }
 
             if (lst.Count >= 1)
@@ -369,14 +374,16 @@ namespace DorveLio
             enumOptions.Rewindable = false;
 
             // Prepare the WMI's search. 
-            ManagementObjectSearcher mosProduct
-                  = new ManagementObjectSearcher(mScope, sQuery, enumOptions);
-
-            // Apparently ".Count" may not work so use foreach
             List<ManagementObject> lst = new List<ManagementObject>();
-            foreach (ManagementObject sProduct in mosProduct.Get())
+            using (ManagementObjectSearcher mosProduct
+                  = new ManagementObjectSearcher(mScope, sQuery, enumOptions))
+            using (ManagementObjectCollection products = mosProduct.Get())
             {
-                lst.Add(sProduct);
+                // Apparently ".Count" may not work so use foreach
+                foreach (ManagementObject sProduct in products)
+                {
+                    lst.Add(sProduct);
+                }
             }
 
             if (lst.Count != 1)
@@ -401,8 +408,9 @@ namespace DorveLio
                     @"select * from Win32_process where name = '" + EscapeWql(program) + "'");
 
             using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
+            using (ManagementObjectCollection processes = searcher.Get())
             {
-                foreach (ManagementObject process in searcher.Get())
+                foreach (ManagementObject process in processes)
                 {
                     process.InvokeMethod("Terminate", null);
                 }

@@ -79,7 +79,7 @@ namespace System.Management
         /// Runs select * from CLASS where name = '...' or where name like '...', with \\ and \' as
         /// escapes and % and _ as LIKE's wildcards, ignoring case.
         /// </summary>
-        public List<ManagementObject> Get()
+        public ManagementObjectCollection Get()
         {
             Match match = Regex.Match(query.QueryString, @"^select \* from (\w+) where name (=|like) '((?:[^'\\]|\\.)*)'$", RegexOptions.IgnoreCase);
             if (!match.Success)
@@ -90,12 +90,21 @@ namespace System.Management
             string pattern = match.Groups[2].Value == "="
                 ? Regex.Escape(value)
                 : string.Concat(value.Select(c => c == '%' ? ".*" : c == '_' ? "." : Regex.Escape(c.ToString())));
-            return ManagementObject.Instances(scope.Host, match.Groups[1].Value)
+            ManagementObjectCollection results = new ManagementObjectCollection();
+            results.AddRange(ManagementObject.Instances(scope.Host, match.Groups[1].Value)
                 .Where(name => Regex.IsMatch(name, "^" + pattern + "$", RegexOptions.IgnoreCase | RegexOptions.Singleline))
-                .Select(name => new ManagementObject(scope.Host, match.Groups[1].Value, name))
-                .ToList();
+                .Select(name => new ManagementObject(scope.Host, match.Groups[1].Value, name)));
+            return results;
         }
 
+        public void Dispose()
+        {
+        }
+    }
+
+    /// <summary>A query's results; here they hold nothing to release.</summary>
+    public class ManagementObjectCollection : List<ManagementObject>, IDisposable
+    {
         public void Dispose()
         {
         }
