@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -28,13 +27,7 @@ namespace DorveLio.Tests
                 DataGridView grid = Network.Find<DataGridView>(form, "dataGridViewSystems");
                 Network.Raise(grid, "OnCellContentClick", new DataGridViewCellEventArgs(3, 0));
                 Network.Raise(grid, "OnCellContentClick", new DataGridViewCellEventArgs(3, 2));
-                Button deploy = Network.Find<Button>(form, "button2");
-                deploy.PerformClick();
-                Stopwatch waited = Stopwatch.StartNew();
-                while (!deploy.Enabled && waited.Elapsed.TotalSeconds < 60)
-                {
-                    Application.DoEvents();
-                }
+                Network.Deploy(form, () => { });
 
                 Assert.Equal(new[] { "Installed.", "Ready", "Installed." }, Network.Rows(form).Select(x => x.Message));
             }
@@ -63,14 +56,7 @@ namespace DorveLio.Tests
                 DataGridView grid = Network.Find<DataGridView>(form, "dataGridViewSystems");
                 Network.Raise(grid, "OnCellContentClick", new DataGridViewCellEventArgs(3, 0));
                 Network.Raise(grid, "OnCellContentClick", new DataGridViewCellEventArgs(3, 1));
-                Button deploy = Network.Find<Button>(form, "button2");
-                deploy.PerformClick();
-                Network.Find<TextBox>(form, "textBoxHostnameSearch").Text = "pc01";
-                Stopwatch waited = Stopwatch.StartNew();
-                while (!deploy.Enabled && waited.Elapsed.TotalSeconds < 60)
-                {
-                    Application.DoEvents();
-                }
+                Network.Deploy(form, () => Network.Find<TextBox>(form, "textBoxHostnameSearch").Text = "pc01");
             }
             foreach (string host in new[] { "PC01.alpha.test", "PC02.alpha.test" })
             {

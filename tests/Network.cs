@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -62,6 +63,19 @@ namespace DorveLio.Tests
             RemoteDeployment form = new RemoteDeployment();
             form.Show();
             return form;
+        }
+
+        /// <summary>Clicks Deploy, does meanwhile, then waits until the deployment is done.</summary>
+        public static void Deploy(Form form, Action meanwhile)
+        {
+            Button deploy = Find<Button>(form, "button2");
+            deploy.PerformClick();
+            meanwhile();
+            Stopwatch waited = Stopwatch.StartNew();
+            while (!deploy.Enabled && waited.Elapsed.TotalSeconds < 60)
+            {
+                Application.DoEvents();
+            }
         }
 
         public static T Find<T>(Form form, string name) where T : Control
