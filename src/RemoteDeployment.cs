@@ -138,7 +138,7 @@ namespace DorveLio
             domainSystemDataBindingSource.ResetBindings(false);
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void buttonClose_Click(object sender, EventArgs e)
         {
             Close();
         }
@@ -430,11 +430,11 @@ namespace DorveLio
             }));
         }
 
-        private void button2_Click(object sender, EventArgs e)
+        private void buttonDeploy_Click(object sender, EventArgs e)
         {
             // Disabled so only one deployment runs at a time. It is turned back on from the worker
             // once every row has been processed.
-            button2.Enabled = false;
+            buttonDeploy.Enabled = false;
             // The package must sit beside this executable and be named Installer.msi.
             string basePath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
             string installerPath = Path.Combine(basePath, "Installer.msi");
@@ -539,7 +539,7 @@ namespace DorveLio
                     }
                 }
                 // Any control of the form can be used to reach the UI thread.
-                button1.Invoke(new Action(() => { button2.Enabled = true; }));
+                buttonClose.Invoke(new Action(() => { buttonDeploy.Enabled = true; }));
             }));
         }
 

@@ -32,8 +32,8 @@ namespace DorveLio
         {
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(RemoteDeployment));
-            this.button2 = new System.Windows.Forms.Button();
-            this.button1 = new System.Windows.Forms.Button();
+            this.buttonDeploy = new System.Windows.Forms.Button();
+            this.buttonClose = new System.Windows.Forms.Button();
             this.label2 = new System.Windows.Forms.Label();
             this.dataGridViewSystems = new System.Windows.Forms.DataGridView();
             this.domainSystemDataBindingSource = new System.Windows.Forms.BindingSource(this.components);
@@ -43,26 +43,26 @@ namespace DorveLio
             ((System.ComponentModel.ISupportInitialize)(this.domainSystemDataBindingSource)).BeginInit();
             this.SuspendLayout();
             // 
-            // button2
+            // buttonDeploy
             // 
-            this.button2.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.button2.Location = new System.Drawing.Point(823, 459);
-            this.button2.Name = "button2";
-            this.button2.Size = new System.Drawing.Size(75, 23);
-            this.button2.TabIndex = 9;
-            this.button2.Text = "Deploy";
-            this.button2.UseVisualStyleBackColor = true;
-            this.button2.Click += new System.EventHandler(this.button2_Click);
+            this.buttonDeploy.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.buttonDeploy.Location = new System.Drawing.Point(823, 459);
+            this.buttonDeploy.Name = "buttonDeploy";
+            this.buttonDeploy.Size = new System.Drawing.Size(75, 23);
+            this.buttonDeploy.TabIndex = 9;
+            this.buttonDeploy.Text = "Deploy";
+            this.buttonDeploy.UseVisualStyleBackColor = true;
+            this.buttonDeploy.Click += new System.EventHandler(this.buttonDeploy_Click);
             // 
-            // button1
+            // buttonClose
             // 
-            this.button1.Location = new System.Drawing.Point(6, 459);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(75, 23);
-            this.button1.TabIndex = 8;
-            this.button1.Text = "Close";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.buttonClose.Location = new System.Drawing.Point(6, 459);
+            this.buttonClose.Name = "buttonClose";
+            this.buttonClose.Size = new System.Drawing.Size(75, 23);
+            this.buttonClose.TabIndex = 8;
+            this.buttonClose.Text = "Close";
+            this.buttonClose.UseVisualStyleBackColor = true;
+            this.buttonClose.Click += new System.EventHandler(this.buttonClose_Click);
             // 
             // label2
             // 
@@ -115,8 +115,8 @@ namespace DorveLio
             this.ClientSize = new System.Drawing.Size(910, 494);
             this.Controls.Add(this.textBoxHostnameSearch);
             this.Controls.Add(this.label1);
-            this.Controls.Add(this.button2);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.buttonDeploy);
+            this.Controls.Add(this.buttonClose);
             this.Controls.Add(this.label2);
             this.Controls.Add(this.dataGridViewSystems);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
@@ -130,8 +130,8 @@ namespace DorveLio
         }
 
         #endregion
-        private Button button2;
-        private Button button1;
+        private Button buttonDeploy;
+        private Button buttonClose;
         private Label label2;
         private DataGridView dataGridViewSystems;
         private BindingSource domainSystemDataBindingSource;

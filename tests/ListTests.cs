@@ -79,7 +79,7 @@ namespace DorveLio.Tests
             form.Show();
             bool closed = false;
             form.FormClosed += (sender, e) => closed = true;
-            Network.Find<Button>(form, "button1").PerformClick();
+            Network.Find<Button>(form, "buttonClose").PerformClick();
             Assert.True(closed);
         }
     }

@@ -68,7 +68,7 @@ namespace DorveLio.Tests
         /// <summary>Clicks Deploy, does meanwhile, then waits until the deployment is done.</summary>
         public static void Deploy(Form form, Action meanwhile)
         {
-            Button deploy = Find<Button>(form, "button2");
+            Button deploy = Find<Button>(form, "buttonDeploy");
             deploy.PerformClick();
             meanwhile();
             Stopwatch waited = Stopwatch.StartNew();
