@@ -43,7 +43,7 @@ namespace DorveLio
             {
                 using (DirectorySearcher mySearcher = new DirectorySearcher(entry))
                 {
-                    mySearcher.Filter = ("(objectClass=computer)");
+                    mySearcher.Filter = "(objectClass=computer)";
                     // No size limit, reads all objects
                     mySearcher.SizeLimit = 0;
                     // Read data in pages of 250 objects. Make sure this value is below the limit configured in your AD domain (if there is a limit)
@@ -133,7 +133,7 @@ namespace DorveLio
             });
             // Hostnames are lowered before matching, so the search ignores case. Keep this
             // expression identical to the one in the search box handler.
-            currentList = systemList.Where(x => x.Hostname.ToLower().Contains(filter)).OrderBy(X => X.Hostname).ToList();
+            currentList = systemList.Where(x => x.Hostname.ToLower().Contains(filter)).OrderBy(x => x.Hostname).ToList();
             domainSystemDataBindingSource.DataSource = currentList;
             domainSystemDataBindingSource.ResetBindings(false);
         }
@@ -546,7 +546,7 @@ namespace DorveLio
         private void textBoxHostnameSearch_TextChanged(object sender, EventArgs e)
         {
             filter = textBoxHostnameSearch.Text.ToLower();
-            currentList = systemList.Where(x => x.Hostname.ToLower().Contains(filter)).OrderBy(X => X.Hostname).ToList();
+            currentList = systemList.Where(x => x.Hostname.ToLower().Contains(filter)).OrderBy(x => x.Hostname).ToList();
             domainSystemDataBindingSource.DataSource = currentList;
             domainSystemDataBindingSource.ResetBindings(false);
         }
