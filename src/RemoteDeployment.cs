@@ -208,7 +208,6 @@ namespace DorveLio
         public static string RemoteEXE(string machine, string exe, string commandline)
         {
             string strError;
-            ManagementScope scope = new ManagementScope();
             ManagementClass remoteProcess = new ManagementClass(@"\\" + machine + @"\root\CIMV2:Win32_Process");
 
             ManagementBaseObject setup = remoteProcess.GetMethodParameters("Create");

@@ -16,10 +16,6 @@ namespace System.Management
     {
         internal readonly string Host;
 
-        public ManagementScope()
-        {
-        }
-
         /// <summary>\\host\root\CIMV2</summary>
         public ManagementScope(string path)
         {
