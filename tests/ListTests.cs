@@ -76,7 +76,6 @@ namespace DorveLio.Tests
             Network.Write(Network.Create(), "forest/alpha.test/none", "objectClass=user");
 
             RemoteDeployment form = Network.Open();
-            form.Show();
             bool closed = false;
             form.FormClosed += (sender, e) => closed = true;
             Network.Find<Button>(form, "buttonClose").PerformClick();
